@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Generators
+{
+    public partial class App : Application
+    {
+    }
+}
