@@ -438,6 +438,12 @@ namespace WcfSignalService
         string[] GetLineData(String lineId);
 
         /// <summary>
+        /// Gets the line descriptions.
+        /// </summary>
+        [OperationContract]
+        string[] GetLines();
+
+        /// <summary>
         /// Tests the connection.
         /// </summary>
         /// <returns>String of status.</returns>

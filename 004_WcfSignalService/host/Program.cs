@@ -1,0 +1,36 @@
+using System;
+using System.Configuration;
+using System.ServiceModel;
+using System.Threading;
+using WcfSignalService;
+
+namespace SignalServiceHost
+{
+    /// <summary>
+    /// Serves one SignalService over BasicHttpBinding at the address named in the config file.
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            var address = new Uri(ConfigurationManager.AppSettings["ServiceAddress"]);
+            using (Open(address))
+            {
+                Console.WriteLine($"SignalService listens at {address}");
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+
+        /// <summary>
+        /// One instance serves all calls, so the limit that SetDbLimit sets holds for later calls.
+        /// </summary>
+        public static ServiceHost Open(Uri address)
+        {
+            var host = new ServiceHost(new SignalService());
+            host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
+            host.AddServiceEndpoint(typeof(ISignalService), new BasicHttpBinding(), address);
+            host.Open();
+            return host;
+        }
+    }
+}
