@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.ServiceModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -25,6 +26,7 @@ namespace Generators
         private bool UseWcf { get; set; }
         private bool isStarted { get; set; }
         private BinSerializer serializer { get; set; }
+        private ChannelFactory<WcfSignalService.ISignalService> serviceFactory;
         public GeneratorPanel()
         {
             InitializeComponent();
@@ -111,6 +113,30 @@ namespace Generators
         }
         void SendDataWcf(bool isMock)
         {
+            var pack = this.PrepareDataPack(isMock);
+            if (this.serviceFactory == null)
+            {
+                this.serviceFactory = new ChannelFactory<WcfSignalService.ISignalService>(new BasicHttpBinding(), Properties.Settings.Default.ServiceAddress);
+            }
+            var service = this.serviceFactory.CreateChannel();
+            try
+            {
+                // The largest limit leaves the number of packs kept per line to the service's SetDbLimit.
+                service.AddData(new WcfSignalService.DataPack
+                {
+                    Message = pack.Message,
+                    PackDescription = pack.PackDescription,
+                    IsReturned = pack.IsReturned,
+                    Data = pack.Data,
+                    DateTimeTicks = pack.DateTimeTicks
+                }, int.MaxValue);
+                ((IClientChannel)service).Close();
+            }
+            catch
+            {
+                // A failed call is dropped, as a failed file write is.
+                ((IClientChannel)service).Abort();
+            }
         }
 
         DataPack PrepareDataPack(bool isMock)

@@ -64,6 +64,7 @@ namespace Generators
             var generatorPanel = new GeneratorPanel();
             generatorPanel.PanelName = $"{counter}-{genType}";
             generatorPanel.Margin = new Thickness(0, 5, 0, 5);
+            generatorPanel.SetChannel(Properties.Settings.Default.UseWcf);
             // Next(1,10) yields 1 to 9, so the period is 25 to 225 ms in steps of 25, the same
             // step the panel's +/- buttons use.
             int per = rnd.Next(1,10) * 25;
