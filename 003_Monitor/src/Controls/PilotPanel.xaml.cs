@@ -11,7 +11,7 @@ namespace Monitor.Controls
 	using DPackLib;
 	using Monitor.Events;
 	using Prism.Events;
-	using Microsoft.Practices.Unity;
+	using Unity;
 
 	public partial class PilotPanel : UserControl
     {
