@@ -98,15 +98,16 @@ namespace SQLiteDatabase
         private static IEnumerable<string> Columns(EntityType table)
         {
             var keys = table.KeyProperties;
+            var identityKey = keys.Count == 1 && keys[0].IsStoreGeneratedIdentity ? keys[0] : null;
             foreach (var column in table.Properties)
             {
-                if (keys.Count == 1 && column.IsStoreGeneratedIdentity && keys[0] == column)
+                if (column == identityKey)
                     // Only this form makes SQLite number the rows for EF's identity keys.
                     yield return $"[{column.Name}] INTEGER PRIMARY KEY";
                 else
                     yield return $"[{column.Name}] {column.TypeName}{(column.Nullable ? "" : " NOT NULL")}";
             }
-            if (keys.Count > 1 || !keys[0].IsStoreGeneratedIdentity)
+            if (identityKey == null)
                 yield return $"PRIMARY KEY ({string.Join(", ", keys.Select(key => $"[{key.Name}]"))})";
         }
 
