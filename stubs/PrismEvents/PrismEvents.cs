@@ -16,15 +16,12 @@ namespace Prism.Events
 
         public TEvent GetEvent<TEvent>() where TEvent : new()
         {
-            lock (events)
+            if (!events.TryGetValue(typeof(TEvent), out object found))
             {
-                if (!events.TryGetValue(typeof(TEvent), out object found))
-                {
-                    found = new TEvent();
-                    events.Add(typeof(TEvent), found);
-                }
-                return (TEvent)found;
+                found = new TEvent();
+                events.Add(typeof(TEvent), found);
             }
+            return (TEvent)found;
         }
     }
 
@@ -34,20 +31,13 @@ namespace Prism.Events
 
         public void Subscribe(Action<TPayload> action)
         {
-            lock (subscribers)
-            {
-                subscribers.Add(action);
-            }
+            subscribers.Add(action);
         }
 
         public void Publish(TPayload payload)
         {
-            Action<TPayload>[] current;
-            lock (subscribers)
-            {
-                current = subscribers.ToArray();
-            }
-            foreach (var action in current)
+            // A copy, so that a subscriber may subscribe while the payload is handed out.
+            foreach (var action in subscribers.ToArray())
             {
                 action(payload);
             }
