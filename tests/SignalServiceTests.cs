@@ -57,6 +57,14 @@ namespace Tests
             return new DataPack { PackDescription = description, Message = message, Data = 2, DateTimeTicks = 42, IsReturned = true };
         }
 
+        private static int PacksWithoutLine()
+        {
+            using (var context = new SignalContext())
+            {
+                return context.DataPacks.Count(p => p.LineDataSet == null);
+            }
+        }
+
         [Fact]
         public void ServiceKeepsThePacksOfEachLine()
         {
@@ -94,6 +102,8 @@ namespace Tests
             Assert.Equal(2, lineData.Length);
             Assert.Contains("Message: three", lineData[0]);
             Assert.Contains("Message: four", lineData[1]);
+            // Packs over the limit leave the table too.
+            Assert.Equal(0, PacksWithoutLine());
         }
 
         [Fact]
@@ -104,6 +114,7 @@ namespace Tests
             service.CleanDb(SignalServiceHostFixture.Password);
             Assert.Contains("3-Fuel", service.GetLines());
             Assert.Empty(service.GetLineData("3-Fuel"));
+            Assert.Equal(0, PacksWithoutLine());
 
             service.DropDb(SignalServiceHostFixture.Password);
             Assert.Empty(service.GetLines());

@@ -22,12 +22,12 @@ namespace SignalServiceHost
         }
 
         /// <summary>
-        /// One instance serves all calls, so the limit that SetDbLimit sets holds for later calls.
+        /// Each call gets a new SignalService, as BasicHttpBinding has no session.
         /// </summary>
         public static ServiceHost Open(Uri address)
         {
-            var host = new ServiceHost(new SignalService());
-            host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
+            var host = new ServiceHost(typeof(SignalService));
+            host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.PerCall;
             host.AddServiceEndpoint(typeof(ISignalService), new BasicHttpBinding(), address);
             host.Open();
             return host;

@@ -16,7 +16,7 @@ namespace WcfSignalService
     {
         #region Fields
         private string err = "";
-        private int limitDb = 1;
+        private static int limitDb = 1;
 
         #endregion
 
@@ -71,7 +71,7 @@ namespace WcfSignalService
                             line.DataPacks.Add(dataPack);
                             while (line.DataPacks.Count > limit)
                             {
-                                line.DataPacks.Remove(line.DataPacks.First());
+                                context.DataPacks.Remove(line.DataPacks.First());
                             }
                         }
                     }
@@ -230,9 +230,11 @@ namespace WcfSignalService
             {
                 return;
             }
-            SignalContext context = new SignalContext();
-            context.Database.Delete();
-            context.SaveChanges();
+            using (SignalContext context = new SignalContext())
+            {
+                context.Database.Delete();
+                context.SaveChanges();
+            }
         }
 
         /// <summary>
@@ -245,12 +247,14 @@ namespace WcfSignalService
             {
                 return;
             }
-            SignalContext context = new SignalContext();
-            foreach (LineDataSet line in context.LineDataSets)
+            using (SignalContext context = new SignalContext())
             {
-                line.DataPacks.Clear();
+                foreach (LineDataSet line in context.LineDataSets)
+                {
+                    context.DataPacks.RemoveRange(line.DataPacks.ToList());
+                }
+                context.SaveChanges();
             }
-            context.SaveChanges();
         }
 
         private bool CreateDb()
