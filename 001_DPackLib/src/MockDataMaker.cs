@@ -4,7 +4,7 @@ namespace DPackLib
 {
     public class MockDataMaker
     {
-        Random rand = new Random();
+        static Random rand = new Random();
         string[] cons = new string[] { "b", "c", "d", "f", "g", "h", "j", "k", "l",
    "m", "n", "p", "q", "r", "s", "t", "v", "w", "x", "y","z" };
         string[] vowel = new string[] { "a", "e", "i", "o", "u" };
