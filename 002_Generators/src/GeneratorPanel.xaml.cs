@@ -226,9 +226,13 @@ namespace Generators
         private void BtSend_Click(object sender, RoutedEventArgs e)
         {
             // With random mode on, the first click only switches to manual and stops the timer.
-            // Later clicks send the typed values.
+            // Later clicks send the typed values; a value that is not a number sends nothing.
             if (this.RandomCheck.IsChecked != true)
             {
+                if (!double.TryParse(this.DataTxt.Text, out _))
+                {
+                    return;
+                }
                 if (this.UseWcf)
                 {
                     this.SendDataWcf(false);
