@@ -7,7 +7,7 @@ using WcfSignalService;
 namespace SignalServiceHost
 {
     /// <summary>
-    /// Serves one SignalService over BasicHttpBinding at the address named in the config file.
+    /// Serves SignalService over BasicHttpBinding at the address named in the config file.
     /// </summary>
     public static class Program
     {
