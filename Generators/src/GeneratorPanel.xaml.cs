@@ -162,7 +162,7 @@ namespace Generators
                 return pack;
             }
         }
-        void Indicator_Tick(object sec, EventArgs e)
+        void Indicator_Tick(object sender, EventArgs e)
         {
             this.Indicator.Background = Brushes.DarkSlateGray;
             indicatorTimer.Stop();

@@ -52,11 +52,11 @@ namespace Generators
             // Numbers the new panel after existing panels whose name contains the type. For
             // example, with 1-Speed and 2-Speed present, the next panel is 3-Speed.
             int counter = 1;
-            foreach (var child in GeneratopStack.Children)
+            foreach (var child in GeneratorStack.Children)
 
             {
-                var pp = child as GeneratorPanel;
-                if (pp != null && pp.PanelName.Contains(genType))
+                var panel = child as GeneratorPanel;
+                if (panel != null && panel.PanelName.Contains(genType))
                 {
                     counter++;
                 }
@@ -67,9 +67,8 @@ namespace Generators
             generatorPanel.SetChannel(Properties.Settings.Default.UseWcf);
             // Next(1,10) yields 1 to 9, so the period is 25 to 225 ms in steps of 25, the same
             // step the panel's +/- buttons use.
-            int per = rnd.Next(1,10) * 25;
-            generatorPanel.CreateTimers(per);
-            this.GeneratopStack.Children.Add(generatorPanel);
+            generatorPanel.CreateTimers(rnd.Next(1,10) * 25);
+            this.GeneratorStack.Children.Add(generatorPanel);
         }
 
         void CleanData()
