@@ -54,11 +54,11 @@ namespace Monitor.Controls
 				Interval = TimeSpan.FromMilliseconds(100)
 			};
 
-			resTimer.Tick += GenTimer_Tick;
+			resTimer.Tick += ResTimer_Tick;
 			resTimer.Start();
 		}
 
-		private void GenTimer_Tick(object sender, EventArgs e)
+		private void ResTimer_Tick(object sender, EventArgs e)
 		{
 			ReadData();
 		}
@@ -102,11 +102,11 @@ namespace Monitor.Controls
 			PathTxt.Text = $"{remain.ToString("0")} km to final";
 			// Maps distance left onto a point index: 305 gives -1 (clamped to 0, the start), 152.5
 			// gives 499, and 0 gives 999, the last point.
-			int frac = (int)(999 - (remain / 305 * 1000));
+			int pointIndex = (int)(999 - (remain / 305 * 1000));
 			// Clamps the index into the list, which also covers a negative remain or an empty list
 			// read before sampling.
-			frac = Math.Max(0, Math.Min(frac, PathPointsList.Count - 1));
-			Point point = PathPointsList[frac];
+			pointIndex = Math.Max(0, Math.Min(pointIndex, PathPointsList.Count - 1));
+			Point point = PathPointsList[pointIndex];
 			// The shifts offset the indicator from the sampled point on the canvas.
 			Canvas.SetLeft(CarIndicator, point.X + xShift);
 			Canvas.SetTop(CarIndicator, point.Y + yShift);

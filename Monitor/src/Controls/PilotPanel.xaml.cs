@@ -49,11 +49,11 @@ namespace Monitor.Controls
 				Interval = TimeSpan.FromMilliseconds(100)
 			};
 
-			resTimer.Tick += GenTimer_Tick;
+			resTimer.Tick += ResTimer_Tick;
 			resTimer.Start();
 		}
 
-		private void GenTimer_Tick(object sender, EventArgs e)
+		private void ResTimer_Tick(object sender, EventArgs e)
 		{
 			ReadData();
 		}

@@ -16,8 +16,8 @@ namespace Monitor.Controls
 		private string dataPath { get; set; }
 		private BinSerializer serializer { get; set; }
 
-		private double tempTmp = 0;
-		private bool maxTmpReached = false;
+		private double temperature = 0;
+		private bool maxTemperatureReached = false;
 
 		public TemperaturePanel()
         {
@@ -40,11 +40,11 @@ namespace Monitor.Controls
 				Interval = TimeSpan.FromMilliseconds(100)
 			};
 
-			resTimer.Tick += GenTimer_Tick;
+			resTimer.Tick += ResTimer_Tick;
 			resTimer.Start();
 		}
 
-		private void GenTimer_Tick(object sender, EventArgs e)
+		private void ResTimer_Tick(object sender, EventArgs e)
 		{
 			ReadData();
 		}
@@ -61,28 +61,28 @@ namespace Monitor.Controls
 
 			// The bar rises by Data*5 per reading until it passes 120, then falls by the same step
 			// to 0 and rises again. With Data 10 it moves 50 per tick: 50, 100, 150, then down.
-			if (maxTmpReached)
+			if (maxTemperatureReached)
 			{
-				tempTmp = tempTmp - (data.Data * 5);
-				if (tempTmp <= 0)
+				temperature = temperature - (data.Data * 5);
+				if (temperature <= 0)
 				{
 					// Clamped at zero so the bar never goes negative.
-					tempTmp = 0;
-					maxTmpReached = false;
+					temperature = 0;
+					maxTemperatureReached = false;
 				}
 			}
 			else
 			{
-				tempTmp = tempTmp + (data.Data * 5);
+				temperature = temperature + (data.Data * 5);
 				// The scale tops out at 130, so the last step up can overshoot it.
-				if (tempTmp > 120)
+				if (temperature > 120)
 				{
-					maxTmpReached = true;
+					maxTemperatureReached = true;
 				}
 			}
 		
-			TemperatureBar.Value = tempTmp;
-			TemperatureTxt.Text =  tempTmp.ToString("0") + " °C";
+			TemperatureBar.Value = temperature;
+			TemperatureTxt.Text =  temperature.ToString("0") + " °C";
 		}
 	}
 }
