@@ -180,8 +180,7 @@ namespace WcfSignalService
             {
                 using (SignalContext context = new SignalContext())
                 {
-                    var lineSets = context.LineDataSets;
-                    lines.AddRange(lineSets.Select(ld => ld.LineDescription));
+                    lines.AddRange(context.LineDataSets.Select(ld => ld.LineDescription));
                 }
             }
             catch
